@@ -1,0 +1,31 @@
+using System;
+using UnityEngine;
+
+public class BackgroundDownloadManager : PackDownloadManager
+{
+	public BackgroundDownloadManager()
+	{
+	}
+
+	public void DownloadBackground(BackgroundItem background)
+	{
+		if (background == null)
+		{
+			return;
+		}
+		// Fetches the file at the asset bundle base URL plus the item's relative path; failure
+		// shows a popup, and a loaded texture is handed to the options screen.
+		base.DownloadItem(Globals.GetAssetBundleUrlConst() + background.GetFilePath(), null, false, false, false, false, true, null, new Action(this.OnFailed), null, new Action<Texture2D>(this.OnGetTexture), false);
+	}
+
+	public void OnFailed()
+	{
+		// The failure popup closes after 3 seconds.
+		SceneMain.Instance.ThePopupMessageBehaviour.Show(Globals.textManager.GetText("background failed", string.Empty), "cross", false, false, null, 3f);
+	}
+
+	public void OnGetTexture(Texture2D t)
+	{
+		SceneMain.Instance.TheOptionsBehaviour.SelectLoadedBackground(t);
+	}
+}
