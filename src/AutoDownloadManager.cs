@@ -1,8 +1,6 @@
 using UnityEngine;
 using System;
 
-using PackInterface;
-
 /// <summary>
 /// Adds a sliding progress panel on top of the queue: progress counts queued items that have left
 /// the list, and the completion callback fires once when the list empties.

@@ -452,7 +452,7 @@ public class NorvitiaIapSystem : IStoreListener
     {
 
         if (isInitialized &&
-            ((NorvitiaPlatform.platformType == NorvitiaPlatform.PlatformType.Apple) ||
+            ((NorvitiaPlatform.platformType == NorvitiaPlatform.PlatformType.AppStore) ||
              (NorvitiaPlatform.platformType == NorvitiaPlatform.PlatformType.MacAppStore)))
         {
             StandaloneChecks();

@@ -304,9 +304,8 @@ public class OptionsBehaviour : NorvitiaPanel
 	private void SoundOnScroll(tk2dUIScrollbar scrollbar)
 	{
 		Globals.options.SoundVolume = ((!(scrollbar.Value >= 0.05f)) ? 0f : scrollbar.Value);
-		// The UI audio source takes the raw bar value, not the snapped value stored in options.
-		// Between 0 and 0.05 it can stay faintly audible while 0 is saved.
-		tk2dUIAudioManager.Instance.audioSrc.volume = scrollbar.Value;
+		// The UI audio source takes the saved value, so the bottom of the bar is silent here too.
+		tk2dUIAudioManager.Instance.audioSrc.volume = Globals.options.SoundVolume;
 	}
 
 	public void ClickedCheckbox()
@@ -485,7 +484,7 @@ public class OptionsBehaviour : NorvitiaPanel
 		{
 			if (item != null && item.IsShown)
 			{
-				SceneMain.Instance.TheAutoDownloadManager.DownloadAllItems(item, fromPack: false, OnCompletedDownloadPuzzles);
+				SceneMain.Instance.TheAutoDownloadManager.DownloadAllItems(item, showPopup: false, OnCompletedDownloadPuzzles);
 			}
 		}
 		SceneMain.Instance.ThePopupMessageBehaviour.Show(Globals.textManager.GetText("MESSAGE DOWNLOADING PACK"), "progress", isProgressBar: true, showOnlyPointer: false, null, 3f);

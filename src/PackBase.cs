@@ -132,7 +132,7 @@ public abstract class PackBase : NorvitiaMonoBehaviour
 		SpriteFailed.SetActive(false);
 	}
 
-	public	void	SetTexturePreview	(bool isFeatured)
+	public	void	SetTexturePreview	(bool isFeatured = false)
 	{
 		// An inactive tile, or one lacking data or a material, keeps its black placeholder, though
 		// the spinner still stops below.

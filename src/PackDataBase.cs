@@ -15,5 +15,5 @@ public abstract class PackDataBase {
 	public string ID					= string.Empty;
 	public string FeatureHeader			= string.Empty;
 	
-	public abstract string GetDownloadUrl(bool isPreview, bool isFeatured);
+	public abstract string GetDownloadUrl(bool isPreview = false, bool isFeatured = false);
 }

@@ -132,7 +132,7 @@ public class PackDataGroup : PackDataBase {
 		bool loadValueExist	= false;
 		if (checkIcloud) {
 			SetSaveString(loadValue_iCloud);
-			loadValueExist	= true;
+			loadValueExist	= IsBought;
 			
 			string loadValue_Local = Globals.savegame.save.GetString("s.g." + group_id, string.Empty, false, true, false);
 			
@@ -162,7 +162,6 @@ public class PackDataGroup : PackDataBase {
 	
 	public void SetSaveString(string theValue) {
 		if (string.IsNullOrEmpty(theValue)) {
-			IsBought = true;
 			return;
 		}
 		string[] variables = theValue.Split(new string[] {";"}, System.StringSplitOptions.None);

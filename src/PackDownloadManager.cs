@@ -3,8 +3,6 @@ using System;
 using System.IO;
 using System.Collections.Generic;
 
-using PackInterface;
-
 /// <summary>
 /// Runs up to three downloads at once, one per slot, fed from a FIFO queue. Survives scene loads.
 /// URLs are unique across slots and queue.

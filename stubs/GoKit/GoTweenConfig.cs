@@ -1,0 +1,28 @@
+// Stand-in for GoKit's GoTweenConfig (the real tween plug-in is not available here): end values, delay, callback.
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+public class GoTweenConfig
+{
+    internal readonly List<(string member, object end, bool isRelative)> properties = new List<(string, object, bool)>();
+    internal float delay;
+    internal GoEaseType easeType = GoEaseType.Linear;
+    internal Action<AbstractGoTween> onCompleteHandler;
+
+    public GoTweenConfig colorProp(string propertyName, Color endValue, bool isRelative = false)
+    {
+        properties.Add((propertyName, endValue, isRelative));
+        return this;
+    }
+
+    public GoTweenConfig localPosition(Vector3 endValue, bool isRelative = false)
+    {
+        properties.Add(("localPosition", endValue, isRelative));
+        return this;
+    }
+
+    public GoTweenConfig setDelay(float seconds) { delay = seconds; return this; }
+    public GoTweenConfig setEaseType(GoEaseType type) { easeType = type; return this; }
+    public GoTweenConfig onComplete(Action<AbstractGoTween> handler) { onCompleteHandler = handler; return this; }
+}

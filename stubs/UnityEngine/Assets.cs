@@ -1,0 +1,149 @@
+// Stand-in for Unity's assets and media components: Resources (the src/Resources folder), TextAsset, Texture2D
+// (real image sizes through StbImageSharp), WWW (real file:// and http(s):// fetches), audio, camera, collider, renderer.
+using System;
+using System.IO;
+using System.Net.Http;
+using System.Threading.Tasks;
+using StbImageSharp;
+
+namespace UnityEngine
+{
+    public static class Resources
+    {
+        public static string Folder = Path.Combine(AppContext.BaseDirectory, "Resources");
+
+        public static Object Load(string path, Type systemTypeInstance)
+        {
+            foreach (var candidate in new[] { path, path + ".bytes", path + ".txt", path.ToLower() + ".bytes", path.ToLower() + ".txt" })
+            {
+                string file = Path.Combine(Folder, candidate);
+                if (File.Exists(file)) return new TextAsset { name = Path.GetFileName(path), bytes = File.ReadAllBytes(file) };
+            }
+            return null;
+        }
+
+        public static void UnloadUnusedAssets() { }
+    }
+
+    public class TextAsset : Object
+    {
+        public byte[] bytes;
+        public string text { get { return System.Text.Encoding.UTF8.GetString(bytes); } }
+    }
+
+    public enum TextureFormat { RGB24, RGBA32, ARGB32 }
+
+    public class Texture : Object
+    {
+        public int width, height;
+    }
+
+    public class Texture2D : Texture
+    {
+        public Texture2D(int width, int height, TextureFormat format = TextureFormat.RGBA32, bool mipmap = false)
+        {
+            this.width = width;
+            this.height = height;
+        }
+
+        /// <summary>Takes the real size of a JPEG or PNG; false when the bytes are no image.</summary>
+        public bool LoadImage(byte[] data)
+        {
+            var info = data == null ? null : ImageInfo.FromStream(new MemoryStream(data));
+            if (info == null) return false;
+            width = info.Value.Width;
+            height = info.Value.Height;
+            return true;
+        }
+    }
+
+    /// <summary>Fetches the URL in the background; file:// reads this machine's files.</summary>
+    public class WWW : IDisposable
+    {
+        static readonly HttpClient client = new HttpClient();
+        readonly Task<byte[]> task;
+        public readonly string url;
+
+        public WWW(string url)
+        {
+            this.url = url;
+            task = url.StartsWith("file://") ? Task.Run(() => File.ReadAllBytes(new Uri(url).LocalPath)) : client.GetByteArrayAsync(url);
+        }
+
+        public bool isDone { get { return task.IsCompleted; } }
+        public float progress { get { return isDone ? 1f : 0f; } }
+        public string error { get { return task.IsFaulted ? task.Exception.GetBaseException().Message : null; } }
+        public byte[] bytes { get { return isDone && !task.IsFaulted ? task.Result : new byte[0]; } }
+
+        /// <summary>As in Unity, bytes that are no image give a small 8x8 texture.</summary>
+        public Texture2D texture
+        {
+            get
+            {
+                var t = new Texture2D(8, 8);
+                t.LoadImage(bytes);
+                t.name = Path.GetFileNameWithoutExtension(url);
+                return t;
+            }
+        }
+
+        public Texture2D textureNonReadable { get { return texture; } }
+
+        public void Dispose() { }
+    }
+
+    public class AudioClip : Object { }
+
+    public class AudioSource : Behaviour
+    {
+        public AudioClip clip;
+        public bool loop, playOnAwake = true, isPlaying;
+        public float volume = 1f, spatialBlend;
+        /// <summary>What PlayOneShot last played, and at which volume scale.</summary>
+        public AudioClip lastOneShot;
+        public float lastOneShotVolume;
+
+        public void Play()
+        {
+            isPlaying = clip != null;
+            Debug.Log("Sound: " + (clip != null ? clip.name : "none") + " at " + volume);
+        }
+
+        public void Stop() { isPlaying = false; }
+
+        public void PlayOneShot(AudioClip oneShot, float volumeScale = 1f)
+        {
+            lastOneShot = oneShot;
+            lastOneShotVolume = volumeScale;
+        }
+    }
+
+    public static class AudioListener
+    {
+        public static float volume = 1f;
+    }
+
+    public class Camera : Behaviour
+    {
+        public int pixelHeight = 768, pixelWidth = 1024;
+    }
+
+    public class Collider : Component { }
+
+    public class BoxCollider : Collider
+    {
+        public Vector3 size = Vector3.one, center;
+    }
+
+    public class Material : Object
+    {
+        public Texture mainTexture;
+    }
+
+    public class Renderer : Component
+    {
+        public Material material = new Material();
+    }
+
+    public class MeshRenderer : Renderer { }
+}
