@@ -38,6 +38,14 @@ public static class SceneBuilder
         EngineHost.Reset();
         ResetStatics();
         Application.persistentDataPath = dataPath;
+        // The device has the store of the build's platform (on PC and Web the game starts none).
+        UnityEngine.Purchasing.StoreStandIn.StoreName = platform switch
+        {
+            NorvitiaPlatform.PlatformType.Amazon => UnityEngine.Purchasing.AmazonApps.Name,
+            NorvitiaPlatform.PlatformType.AppStore => UnityEngine.Purchasing.AppleAppStore.Name,
+            NorvitiaPlatform.PlatformType.MacAppStore => UnityEngine.Purchasing.MacAppStore.Name,
+            _ => UnityEngine.Purchasing.GooglePlay.Name,
+        };
         Globals.ContentUrl = contentUrl ?? DefaultContentUrl();
         SceneMain scene = null;
         EngineHost.Load(() => scene = Build(platform));
@@ -95,7 +103,10 @@ public static class SceneBuilder
             sprite.SetSprite(sprite.name);
             sprite.CurrentSprite.boundsSize = new Vector3(1024, 768, 0);
         }
-        foreach (var go in new[] { scene.TransformPanelBarBackMenu.gameObject, scene.TransformPanelAutoProgress.gameObject, scene.GoButtonPuzzleMenu, scene.GoTutorialPuzzleMenu, scene.GoUiBackground })
+        // The waiting overlay holds its text and spinner, and waits hidden.
+        var buy = scene.TheBuyBehaviour;
+        foreach (var c in new Component[] { buy.LabelWaiting, buy.SpriteWaiting, buy.TransformSpriteWaiting }) c.transform.SetParent(buy.PanelWaiting.transform);
+        foreach (var go in new[] { buy.PanelWaiting, scene.TransformPanelBarBackMenu.gameObject, scene.TransformPanelAutoProgress.gameObject, scene.GoButtonPuzzleMenu, scene.GoTutorialPuzzleMenu, scene.GoUiBackground })
             go.SetActive(false);
         // The list's top sits near the top of the screen; the tile templates wait hidden, their spinners and marks off.
         packs.TransformList.localPosition = new Vector3(512, 700, 0);

@@ -29,17 +29,17 @@ namespace UnityEngine.Purchasing
             }
             if (StoreStandIn.approved.Remove(productId))
             {
-                Debug.Log("Store: purchase of " + productId + " approved");
+                Debug.Log("Store: purchase of " + product.definition.storeSpecificId + " approved");
                 listener.ProcessPurchase(new PurchaseEventArgs(product));
             }
             else if (StoreStandIn.cancelled.Remove(productId))
             {
-                Debug.Log("Store: purchase of " + productId + " cancelled");
+                Debug.Log("Store: purchase of " + product.definition.storeSpecificId + " cancelled");
                 listener.OnPurchaseFailed(product, PurchaseFailureReason.UserCancelled);
             }
             else
             {
-                Debug.Log("Store: purchase of " + productId + " declined");
+                Debug.Log("Store: purchase of " + product.definition.storeSpecificId + " declined");
                 listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined);
             }
         }
