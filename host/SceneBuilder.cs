@@ -84,6 +84,8 @@ public static class SceneBuilder
         }
         var packs = scene.ThePacksBehaviour;
         packs.ThePackDownloadManager = new GameObject("PackDownloadManager").AddComponent<PackDownloadManager>();
+        // The music plays on the music player's own audio source.
+        scene.TheMusicPlayer.gameObject.AddComponent<AudioSource>();
         BuildOptionsRows(scene.TheOptionsBehaviour);
         Wire(scene);
         foreach (var c in shared.Values.ToList()) Wire(c);
