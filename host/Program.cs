@@ -98,6 +98,9 @@ public static class Commands
             text.AppendLine("text " + t.name + ": " + t.text.Replace("\n", "\\n"));
         foreach (var s in live.SelectMany(g => g.GetComponents<tk2dBaseSprite>()).Where(s => s.CurrentSprite.name.Length > 0 || s.name.StartsWith("SpriteOverlay")))
             text.AppendLine("sprite " + s.name + ": " + s.CurrentSprite.name);
+        foreach (var b in live.SelectMany(g => g.GetComponents<tk2dUIScrollbar>())) text.AppendLine("bar " + b.name + ": " + b.Value);
+        var bg = SceneMain.Instance.ScDataBackground.inst.materialInsts[0].mainTexture;
+        if (bg != null) text.AppendLine("background " + bg.name + " " + bg.width + "x" + bg.height);
         return text.ToString();
     }
 
