@@ -58,6 +58,7 @@ public static class SceneBuilder
         PacksBehaviour.CODE_IDS = string.Empty;
         PacksBehaviour.NUM_IDS = string.Empty;
         typeof(NorvitiaIapSystem).GetField("s_Instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+        typeof(AssetBundleManager).GetField("downloads", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, new Dictionary<string, WWW>());
     }
 
     static SceneMain Build(NorvitiaPlatform.PlatformType platform)
@@ -88,6 +89,8 @@ public static class SceneBuilder
         Wire(scene);
         foreach (var c in shared.Values.ToList()) Wire(c);
         foreach (var c in scene.TheOptionsBehaviour.TransformContents.GetComponentsInChildren<MonoBehaviour>().Where(c => IsGameType(c.GetType()))) Wire(c);
+        foreach (var b in scene.TheOptionsBehaviour.ListBackgroundItems) { b.SpriteLock.SetSprite("lock"); b.SpriteSelected.SetSprite("selected"); }
+        scene.TheAutoDownloadManager.Scrollbar.transform.SetParent(scene.TransformPanelAutoProgress);
 
         scene.tk2dCameraGame.ScreenExtents = new Rect(0, 0, 1024, 768);
         foreach (var sprite in new[] { scene.SpriteBackground, scene.SpriteUiBackground, scene.SpriteLoadingBackground })
