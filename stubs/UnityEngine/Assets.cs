@@ -67,11 +67,27 @@ namespace UnityEngine
         public WWW(string url)
         {
             this.url = url;
-            task = url.StartsWith("file://") ? Task.Run(() => File.ReadAllBytes(new Uri(url).LocalPath)) : client.GetByteArrayAsync(url);
+            task = url.StartsWith("file://") ? Task.Run(() => File.ReadAllBytes(new Uri(url).LocalPath)) : Fetch();
+        }
+
+        long received, length = -1;
+
+        /// <summary>Reads the response as it comes, counting the bytes for progress.</summary>
+        async Task<byte[]> Fetch()
+        {
+            using var response = await client.GetAsync(url, HttpCompletionOption.ResponseHeadersRead);
+            response.EnsureSuccessStatusCode();
+            length = response.Content.Headers.ContentLength ?? -1;
+            var stream = await response.Content.ReadAsStreamAsync();
+            var data = new MemoryStream();
+            var buffer = new byte[8192];
+            for (int n; (n = await stream.ReadAsync(buffer)) > 0; received += n) data.Write(buffer, 0, n);
+            return data.ToArray();
         }
 
         public bool isDone { get { return task.IsCompleted; } }
-        public float progress { get { return isDone ? 1f : 0f; } }
+        /// <summary>The share of the bytes received, as far as the response told its length.</summary>
+        public float progress { get { return isDone ? 1f : length > 0 ? (float)received / length : 0f; } }
         public string error { get { return task.IsFaulted ? task.Exception.GetBaseException().Message : null; } }
         public byte[] bytes { get { return isDone && !task.IsFaulted ? task.Result : new byte[0]; } }
 
