@@ -106,7 +106,8 @@ public static class Commands
     /// <summary>A component by its type name (active or not), or a GameObject's component by the object's name.</summary>
     public static Component Find(string name)
     {
-        return AllComponents<Component>().OrderByDescending(c => c.gameObject.activeInHierarchy).FirstOrDefault(c => c.GetType().Name == name)
+        var all = AllComponents<Component>().OrderByDescending(c => c.gameObject.activeInHierarchy).ToList();
+        return all.FirstOrDefault(c => c.GetType().Name == name) ?? all.FirstOrDefault(c => c is MonoBehaviour && c.gameObject.name == name)
             ?? throw new ArgumentException("no component " + name);
     }
 
