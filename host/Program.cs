@@ -48,7 +48,7 @@ public static class Commands
         var w = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
         switch (w[0])
         {
-            case "send": Send(Find(w[1]), w[2], w.Length > 3 ? w[3] : null); break;
+            case "send": Send(Find(w[1]), w[2], w.Skip(3).ToArray()); break;
             case "tap": Tap(Item(w[1])); break;
             case "drag": Drag(Item(w[1]), Number(w[2]), Number(w[3])); break;
             case "toggle":
@@ -124,26 +124,42 @@ public static class Commands
         return (owner, owner.GetType().GetField(parts[1]) ?? throw new ArgumentException("no field " + componentDotField));
     }
 
-    /// <summary>Calls a method by name, as a tk2dUIItem's message or the engine would; the word becomes its parameter.</summary>
-    public static void Send(Component target, string method, string arg)
+    /// <summary>Calls a method by name, as a tk2dUIItem's message or the engine would; the words become its
+    /// parameters (optional ones left out take their defaults).</summary>
+    public static void Send(Component target, string method, params string[] args)
     {
+        args = args ?? new string[0];
         for (var type = target.GetType(); type != null; type = type.BaseType)
         {
             var m = type.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
-                .FirstOrDefault(x => x.Name == method && x.GetParameters().Length == (arg == null ? 0 : 1));
+                .Where(x => x.Name == method && x.GetParameters().Length >= args.Length && x.GetParameters().Skip(args.Length).All(p => p.IsOptional))
+                .OrderBy(x => x.GetParameters().Length).FirstOrDefault();
             if (m == null) continue;
-            var ps = m.GetParameters();
-            object[] values = arg == null ? new object[0] : new[] { Convert(arg, ps[0].ParameterType) };
+            object[] values = m.GetParameters().Select((p, i) => i < args.Length ? Convert(args[i], p.ParameterType) : p.DefaultValue).ToArray();
             EngineHost.Send(target, method, values);
             return;
         }
         throw new ArgumentException("no method " + method + " on " + target.GetType().Name);
     }
 
+    /// <summary>An array from comma-separated words; a plain object (a gesture, a clip) made anew, named after the word.</summary>
     static object Convert(string word, Type type)
     {
         if (type.IsEnum) return Enum.Parse(type, word, true);
         if (type == typeof(string)) return word;
+        if (type.IsArray)
+        {
+            var parts = word.Split(',');
+            var array = Array.CreateInstance(type.GetElementType(), parts.Length);
+            for (int i = 0; i < parts.Length; i++) array.SetValue(Convert(parts[i], type.GetElementType()), i);
+            return array;
+        }
+        if (!type.IsPrimitive && type.GetConstructor(Type.EmptyTypes) != null)
+        {
+            var made = Activator.CreateInstance(type);
+            if (made is UnityEngine.Object o) o.name = word;
+            return made;
+        }
         return System.Convert.ChangeType(word, type, CultureInfo.InvariantCulture);
     }
 
