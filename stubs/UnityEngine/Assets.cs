@@ -115,6 +115,7 @@ namespace UnityEngine
         {
             lastOneShot = oneShot;
             lastOneShotVolume = volumeScale;
+            Debug.Log("Sound: " + (oneShot != null ? oneShot.name : "none") + " once at " + volumeScale);
         }
     }
 
