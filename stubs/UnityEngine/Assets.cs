@@ -131,6 +131,7 @@ namespace UnityEngine
         {
             lastOneShot = oneShot;
             lastOneShotVolume = volumeScale;
+            Debug.Log("Sound: " + (oneShot != null ? oneShot.name : "none") + " once at " + volumeScale);
         }
     }
 
