@@ -171,10 +171,10 @@ public static class SceneBuilder
 
     /// <summary>Gives every empty public field of a scene type an object of its own, named after the field,
     /// under the component's object; the game's shared behaviours are used where a field asks for one. A field
-    /// for the chosen piece set stays empty: it points at one of the rows' items once one is chosen.</summary>
+    /// for a chosen piece set or background stays empty: it points at one of the rows' items once one is chosen.</summary>
     static void Wire(Component owner)
     {
-        foreach (var f in Fields(owner).Where(f => f.FieldType != typeof(PieceSetItem) && (f.GetValue(owner) == null || (f.GetValue(owner) is UnityEngine.Object o && !o))))
+        foreach (var f in Fields(owner).Where(f => f.FieldType != typeof(PieceSetItem) && f.FieldType != typeof(BackgroundItem) && (f.GetValue(owner) == null || (f.GetValue(owner) is UnityEngine.Object o && !o))))
         {
             var t = f.FieldType;
             if (t == typeof(GameObject)) f.SetValue(owner, Child(owner, f.Name));
