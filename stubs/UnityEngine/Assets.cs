@@ -1,6 +1,7 @@
 // Stand-in for Unity's assets and media components: Resources (the src/Resources folder), TextAsset, Texture2D
 // (real image sizes through StbImageSharp), WWW (real file:// and http(s):// fetches), audio, camera, collider, renderer.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Net.Http;
 using System.Threading.Tasks;
@@ -31,7 +32,7 @@ namespace UnityEngine
         public string text { get { return System.Text.Encoding.UTF8.GetString(bytes); } }
     }
 
-    public enum TextureFormat { RGB24, RGBA32, ARGB32 }
+    public enum TextureFormat { RGB24 }
 
     public class Texture : Object
     {
@@ -40,7 +41,7 @@ namespace UnityEngine
 
     public class Texture2D : Texture
     {
-        public Texture2D(int width, int height, TextureFormat format = TextureFormat.RGBA32, bool mipmap = false)
+        public Texture2D(int width, int height, TextureFormat format = TextureFormat.RGB24, bool mipmap = false)
         {
             this.width = width;
             this.height = height;
@@ -61,6 +62,7 @@ namespace UnityEngine
     public class WWW : IDisposable
     {
         static readonly HttpClient client = new HttpClient();
+        static readonly List<Task> running = new List<Task>();
         readonly Task<byte[]> task;
         public readonly string url;
 
@@ -68,6 +70,20 @@ namespace UnityEngine
         {
             this.url = url;
             task = url.StartsWith("file://") ? Task.Run(() => File.ReadAllBytes(new Uri(url).LocalPath)) : Fetch();
+            lock (running) running.Add(task);
+        }
+
+        /// <summary>A frame lasts until the fetches under way end, or a tenth of a second, as frames take real time.</summary>
+        internal static void Settle()
+        {
+            Task[] open;
+            lock (running)
+            {
+                running.RemoveAll(t => t.IsCompleted);
+                open = running.ToArray();
+            }
+            try { Task.WaitAll(open, 100); }
+            catch (AggregateException) { }
         }
 
         long received, length = -1;

@@ -52,6 +52,7 @@ namespace UnityEngine
             Time.deltaTime = deltaTime;
             Time.time += deltaTime;
             FrameCount++;
+            WWW.Settle();
             Input.BeginFrame();
             var live = Behaviours();
             foreach (var mb in live.Where(b => !b.started && Runs(b))) { mb.started = true; Send(mb, "Start"); }
@@ -80,8 +81,6 @@ namespace UnityEngine
         {
             for (float t = 0; t < seconds; t += deltaTime) Frame(deltaTime);
         }
-
-        public static void Pause(bool paused) { SendAll("OnApplicationPause", paused); }
 
         public static void Quit() { SendAll("OnApplicationQuit"); }
 

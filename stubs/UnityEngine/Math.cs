@@ -46,7 +46,6 @@ namespace UnityEngine
         public Color(float r, float g, float b) : this(r, g, b, 1f) { }
         public static Color black { get { return new Color(0, 0, 0, 1); } }
         public static Color white { get { return new Color(1, 1, 1, 1); } }
-        public static Color clear { get { return new Color(0, 0, 0, 0); } }
         public override string ToString() { return "RGBA(" + r + ", " + g + ", " + b + ", " + a + ")"; }
     }
 
@@ -69,7 +68,5 @@ namespace UnityEngine
         public static float Max(float a, float b) { return Math.Max(a, b); }
         public static float Clamp(float v, float min, float max) { return Math.Clamp(v, min, max); }
         public static float Clamp01(float v) { return Math.Clamp(v, 0f, 1f); }
-        public static float Lerp(float a, float b, float t) { return a + (b - a) * Clamp01(t); }
-        public static int RoundToInt(float f) { return (int)Math.Round(f); }
     }
 }

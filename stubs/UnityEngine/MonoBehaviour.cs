@@ -25,7 +25,6 @@ namespace UnityEngine
         public void Invoke(string methodName, float time) { invokes.Add((methodName, Time.time + time)); }
         public void CancelInvoke() { invokes.Clear(); }
         public void CancelInvoke(string methodName) { invokes.RemoveAll(i => i.method == methodName); }
-        public bool IsInvoking(string methodName) { return invokes.Any(i => i.method == methodName); }
 
         public Coroutine StartCoroutine(IEnumerator routine) { return Run(new Coroutine { routine = routine }); }
 
@@ -36,7 +35,6 @@ namespace UnityEngine
         }
 
         public void StopCoroutine(string methodName) { coroutines.RemoveAll(c => c.methodName == methodName); }
-        public void StopAllCoroutines() { coroutines.Clear(); }
 
         Coroutine Run(Coroutine c)
         {
