@@ -7,7 +7,6 @@ public class NorvitiaNetwork
     public static NorvitiaNetwork Instance { get; } = new NorvitiaNetwork();
 
     public int FeedChecks;
-    public int AdCheckUsage;
 
     public void CheckFeed(bool resumed)
     {
@@ -17,7 +16,6 @@ public class NorvitiaNetwork
 
     public void SetAdCheckUsage(int usage)
     {
-        AdCheckUsage = usage;
         Debug.Log("Feed: ad check usage " + usage);
     }
 }

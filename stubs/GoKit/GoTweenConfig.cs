@@ -5,24 +5,24 @@ using UnityEngine;
 
 public class GoTweenConfig
 {
-    internal readonly List<(string member, object end, bool isRelative)> properties = new List<(string, object, bool)>();
+    internal readonly List<(string member, object end)> properties = new List<(string, object)>();
     internal float delay;
-    internal GoEaseType easeType = GoEaseType.Linear;
     internal Action<AbstractGoTween> onCompleteHandler;
 
     public GoTweenConfig colorProp(string propertyName, Color endValue, bool isRelative = false)
     {
-        properties.Add((propertyName, endValue, isRelative));
+        properties.Add((propertyName, endValue));
         return this;
     }
 
     public GoTweenConfig localPosition(Vector3 endValue, bool isRelative = false)
     {
-        properties.Add(("localPosition", endValue, isRelative));
+        properties.Add(("localPosition", endValue));
         return this;
     }
 
     public GoTweenConfig setDelay(float seconds) { delay = seconds; return this; }
-    public GoTweenConfig setEaseType(GoEaseType type) { easeType = type; return this; }
+    // Tweens jump to their end value, so the ease does not matter.
+    public GoTweenConfig setEaseType(GoEaseType type) { return this; }
     public GoTweenConfig onComplete(Action<AbstractGoTween> handler) { onCompleteHandler = handler; return this; }
 }

@@ -1,6 +1,5 @@
 // Stand-in for the app stores behind Unity IAP (none is reachable here): it answers unpaid; only a test's own
 // call approves a purchase or gives a price or a receipt.
-using System;
 using System.Collections.Generic;
 
 namespace UnityEngine.Purchasing
@@ -9,7 +8,6 @@ namespace UnityEngine.Purchasing
     {
         public static string StoreName = GooglePlay.Name;
         public static bool FailRestore;
-        public static Action<Product> DeferredListener;
         internal static readonly List<string> approved = new List<string>();
         internal static readonly List<string> cancelled = new List<string>();
         static readonly Dictionary<string, string> prices = new Dictionary<string, string>();
@@ -27,7 +25,6 @@ namespace UnityEngine.Purchasing
         {
             StoreName = GooglePlay.Name;
             FailRestore = false;
-            DeferredListener = null;
             approved.Clear();
             cancelled.Clear();
             prices.Clear();

@@ -55,6 +55,7 @@ namespace UnityEngine.Purchasing
             callback(true);
         }
 
-        public void RegisterPurchaseDeferredListener(Action<Product> callback) { StoreStandIn.DeferredListener = callback; }
+        // The stand-in never defers a purchase, so the listener is never called.
+        public void RegisterPurchaseDeferredListener(Action<Product> callback) { }
     }
 }
