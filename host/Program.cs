@@ -128,10 +128,15 @@ public static class Commands
         return (owner, owner.GetType().GetField(parts[1]) ?? throw new ArgumentException("no field " + componentDotField));
     }
 
+    /// <summary>The methods that grant a purchase: only the store's answer reaches them.</summary>
+    static readonly string[] Granting = { "BuyBehaviour.PurchaseWasSuccessful", "BuyBehaviour.PurchasedPack" };
+
     /// <summary>Calls a method by name, as a tk2dUIItem's message or the engine would; the words become its
     /// parameters (optional ones left out take their defaults).</summary>
     public static void Send(Component target, string method, params string[] args)
     {
+        if (Granting.Contains(target.GetType().Name + "." + method))
+            throw new ArgumentException(method + " grants a purchase: only the store's answer calls it");
         args = args ?? new string[0];
         for (var type = target.GetType(); type != null; type = type.BaseType)
         {

@@ -17,7 +17,7 @@ public class PacksBehaviour : NorvitiaPanel
 	/// <summary>
 	/// A free pack kept hidden until the player has rated the game.
 	/// </summary>
-	public	const	string	RATE_PACK_ID	= "sunsets";
+	public	const	string	RATE_PACK_ID	= "horizons";
 
 	const	float	HEADER_HEIGHT	= 100.0f;
 	const	float	TILE_HEIGHT		= 140.0f;
@@ -76,9 +76,9 @@ public class PacksBehaviour : NorvitiaPanel
 		NUM_IDS = string.Empty;
 		ListPackData.Clear();
 
-		// Free packs.
+		// Free packs: no store product has their ids.
 		AddPack("landscapes", "land", 1, string.Empty, 4).IsBought = true;
-		AddPack("animals", "anim", 2, string.Empty, 3).IsBought = true;
+		AddPack("farmanimals", "anim", 2, string.Empty, 3).IsBought = true;
 		AddPack("cities", "city", 3, string.Empty, 3).IsBought = true;
 		PackDataGroup ratePack = AddPack(RATE_PACK_ID, "sun", 4, string.Empty, 3);
 		ratePack.IsBought = true;

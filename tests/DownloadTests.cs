@@ -135,14 +135,14 @@ public class DownloadTests : GameTest
     {
         Launch();
         var pdm = Scene.ThePacksBehaviour.ThePackDownloadManager;
-        string url = Globals.ContentUrl + "puzzles/animals/animals-00";
+        string url = Globals.ContentUrl + "puzzles/farmanimals/farmanimals-00";
         for (int i = 1; i <= 5; i++) pdm.DownloadItem(url + (i % 3 + 1) + "-preview.jpg", null, true, false, false, true);
         for (int i = 1; i <= 3; i++) pdm.DownloadItem(url + i + ".jpg", null, false, false, false, true);
         Assert.Equal(6, pdm.listDownloads.Count);
         Cmd("wait 0.01");
         Assert.Equal(3, pdm.listDownloads.Count);
-        Settle(() => File.Exists(Data + "/puzzles/animals/animals-003.bin"));
-        Assert.True(File.Exists(Data + "/puzzles/animals/animals-002-preview.bin"));
+        Settle(() => File.Exists(Data + "/puzzles/farmanimals/farmanimals-003.bin"));
+        Assert.True(File.Exists(Data + "/puzzles/farmanimals/farmanimals-002-preview.bin"));
     }
 
     [Fact]
@@ -174,8 +174,8 @@ public class DownloadTests : GameTest
     {
         Launch();
         var packs = Scene.ThePacksBehaviour;
-        var pack = packs.FindItemInAnyPackDataGroupList("animals");
-        // The list slides in with animals' tile in view, which asks for its preview; then the list scrolls away.
+        var pack = packs.FindItemInAnyPackDataGroupList("farmanimals");
+        // The list slides in with farmanimals' tile in view, which asks for its preview; then the list scrolls away.
         Cmd("send GameMenuBehaviour ButtonPuzzles");
         Assert.True(pack.ThePackBase.TransformWaiting.gameObject.activeSelf);
         packs.TransformList.localPosition = new Vector3(512, 90000, 0);
@@ -184,7 +184,7 @@ public class DownloadTests : GameTest
         packs.TransformList.localPosition = new Vector3(512, 700, 0);
         Settle(() => packs.FindItemInAnyPackDataGroupList("landscapes").TexturePreview != null && packs.FindItemInAnyPackDataGroupList("wildlife2").TextureFeatured != null);
         Assert.Null(pack.TexturePreview);
-        Assert.False(File.Exists(Data + "/puzzles/animals/preview.bin"));
+        Assert.False(File.Exists(Data + "/puzzles/farmanimals/preview.bin"));
 
         var animals = pack.ListChildren;
         var pdm = packs.ThePackDownloadManager;
@@ -201,11 +201,11 @@ public class DownloadTests : GameTest
     {
         Launch();
         var adm = Scene.TheAutoDownloadManager;
-        var pack = Scene.ThePacksBehaviour.FindItemInAnyPackDataGroupList("animals");
+        var pack = Scene.ThePacksBehaviour.FindItemInAnyPackDataGroupList("farmanimals");
         int done = 0;
         adm.DownloadAllItems(pack, false, () => done++);
         Assert.True(Scene.TransformPanelAutoProgress.gameObject.activeSelf);
-        string[] order = { "preview", "animals-001", "animals-001-preview", "animals-002" };
+        string[] order = { "preview", "farmanimals-001", "farmanimals-001-preview", "farmanimals-002" };
         Assert.Equal(order, adm.listDownloads.Take(4).Select(d => Path.GetFileNameWithoutExtension(d.url)));
         Assert.Equal(7, adm.listDownloads.Count);
         Cmd("wait 0.01");
@@ -215,7 +215,7 @@ public class DownloadTests : GameTest
         Cmd("wait 1.1");
         Assert.False(Scene.TransformPanelAutoProgress.gameObject.activeSelf);
         Assert.Equal(1, done);
-        Settle(() => Directory.GetFiles(Data + "/puzzles/animals").Length == 7);
+        Settle(() => Directory.GetFiles(Data + "/puzzles/farmanimals").Length == 7);
 
         adm.DownloadAllUrls(new[] { Globals.ContentUrl + "puzzles/cities/cities-001.jpg", Globals.ContentUrl + "puzzles/cities/preview.jpg" }, () => done++);
         Cmd("wait 0.01");

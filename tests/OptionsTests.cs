@@ -13,7 +13,7 @@ public class OptionsTests : GameTest
 
     void Close() { Cmd("send GameMenuBehaviour ButtonOptions", "wait 1"); }
 
-    void Play() { Cmd("send GameMenuBehaviour ButtonPuzzles", "tap animals", "tap animals-001", "wait 1"); }
+    void Play() { Cmd("send GameMenuBehaviour ButtonPuzzles", "tap farmanimals", "tap farmanimals-001", "wait 1"); }
 
     Transform Row(string name) { return O.TransformContents.Cast<Transform>().First(t => t.name.EndsWith(" " + name)); }
 
@@ -193,7 +193,7 @@ public class OptionsTests : GameTest
         Cmd("send MessageBoxBehaviour ButtonCancel");
         Close();
         Open();
-        Assert.Equal("animals-001|", Globals.options.InProgress);
+        Assert.Equal("farmanimals-001|", Globals.options.InProgress);
         Cmd("send OptionsBehaviour ButtonResetPuzzles", "send MessageBoxBehaviour ButtonConfirm");
         Launch();
         Assert.Equal("", Globals.options.InProgress + Globals.options.PreviousProgress);
@@ -208,12 +208,12 @@ public class OptionsTests : GameTest
         Assert.Contains("text LabelMessage: " + Text("MESSAGE DOWNLOADING PACK"), Shown);
         Cmd("wait 10");
         Assert.False(Scene.TransformPanelAutoProgress.gameObject.activeSelf);
-        foreach (var pack in new[] { "landscapes", "animals", "cities" })
+        foreach (var pack in new[] { "landscapes", "farmanimals", "cities" })
         {
             var files = Directory.GetFiles(Path.Combine(Data, "puzzles", pack));
             Assert.Equal(Scene.ThePacksBehaviour.FindItemInAnyPackDataGroupList(pack) is PackDataGroup g ? 2 * g.ListChildren.Count + 1 : 0, files.Length);
         }
-        Assert.False(Directory.Exists(Path.Combine(Data, "puzzles", "sunsets")));
+        Assert.False(Directory.Exists(Path.Combine(Data, "puzzles", "horizons")));
     }
 
     [Fact]

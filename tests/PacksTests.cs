@@ -178,10 +178,10 @@ public class PacksTests : GameTest
     {
         Launch();
         Play("landscapes", "landscapes-002");
-        Play("animals", "animals-001");
-        PlayerPrefs.SetString("s.p.animals-001", "saved");
+        Play("farmanimals", "farmanimals-001");
+        PlayerPrefs.SetString("s.p.farmanimals-001", "saved");
         Cmd("send SceneMain ButtonPuzzles", "wait 1", "send PacksBehaviour ButtonGoBack", "tap inprogress");
-        var tiles = new[] { Tile<PackItem>("landscapes-002"), Tile<PackItem>("animals-001") };
+        var tiles = new[] { Tile<PackItem>("landscapes-002"), Tile<PackItem>("farmanimals-001") };
         Assert.DoesNotContain(tiles, t => t.GoButtonDelete.activeSelf);
         Assert.Contains("text LabelButtonEdit: " + Text("EDIT"), Shown);
         Cmd("send PackProgressHeader ButtonEdit");
@@ -192,8 +192,8 @@ public class PacksTests : GameTest
         Cmd("send PackProgressHeader ButtonDeleteAll");
         Box.ButtonConfirm();
         Assert.Equal("", Globals.options.InProgress);
-        Assert.False(PlayerPrefs.HasKey("s.p.animals-001"));
-        Assert.DoesNotContain("animals-001", Shown);
+        Assert.False(PlayerPrefs.HasKey("s.p.farmanimals-001"));
+        Assert.DoesNotContain("farmanimals-001", Shown);
         Assert.Equal(0.5f, Packs.lastScrollPosition);
     }
 
@@ -207,13 +207,13 @@ public class PacksTests : GameTest
         EngineHost.Quit();
         Launch();
         Open();
-        Assert.Contains("text LabelHeader: Sunsets\ntext LabelBanner: NEW\ntext LabelHeader: Zen\ntext LabelBanner: NEW", Shown);
-        Cmd("tap sunsets");
+        Assert.Contains("text LabelHeader: Horizons\ntext LabelBanner: NEW\ntext LabelHeader: Zen\ntext LabelBanner: NEW", Shown);
+        Cmd("tap horizons");
         EngineHost.Quit();
         Launch();
         Open();
         // Only bought packs are listed above the shop.
-        Assert.Contains("text LabelHeader: Sunsets\ntext LabelHeader: Zen\ntext LabelBanner: NEW\ntext LabelHeader: Shop", Shown);
+        Assert.Contains("text LabelHeader: Horizons\ntext LabelHeader: Zen\ntext LabelBanner: NEW\ntext LabelHeader: Shop", Shown);
     }
 
     [Fact]

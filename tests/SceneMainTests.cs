@@ -39,7 +39,7 @@ public class SceneMainTests : GameTest
     public void ResumeNeedsTheWholeIdInProgress()
     {
         Launch();
-        Relaunch(() => { O.InProgress = "animals-002|landscapes-001|"; O.PreviousProgress = "landscapes-001"; });
+        Relaunch(() => { O.InProgress = "farmanimals-002|landscapes-001|"; O.PreviousProgress = "landscapes-001"; });
         Assert.Equal(Puzzle.PUZZLE_STATE.PLAYING, Scene.ThePuzzle.PuzzleState);
         Assert.True(Logged("Puzzle: resume landscapes-001"));
         Assert.False(Scene.SpriteOverlayBlackBackground.gameObject.activeSelf);

@@ -39,6 +39,26 @@ public class ShopTests : GameTest
     }
 
     [Fact]
+    public void NoStoreProductIsFreeAndOnlyTheStoreGrantsAPurchase()
+    {
+        Launch();
+        // The game joins the store's products to the catalog by id: a store price lands on each pack the store sells.
+        foreach (var pack in Scene.ThePacksBehaviour.ListPackData) StoreStandIn.SetPrice(pack.ID, "$9");
+        Launch();
+        var sold = Scene.ThePacksBehaviour.ListPackData.Where(p => p.Price == "$9").ToList();
+        Assert.Contains(Pack("zen"), sold);
+        Assert.DoesNotContain(sold, p => p.IsBought);
+        Cmd("send GameMenuBehaviour ButtonShop", "tap zen", "tap zen-001");
+        Assert.Equal(Puzzle.PUZZLE_STATE.NONE, Scene.ThePuzzle.PuzzleState);
+
+        Cmd("send BuyBehaviour BuyItem zen", "send MessageBoxBehaviour ButtonConfirm");
+        Assert.Throws<ArgumentException>(() => Cmd("send BuyBehaviour PurchaseWasSuccessful false"));
+        Launch();
+        Assert.Equal("", Globals.options.BoughtPacks);
+        Assert.False(Globals.options.KulFyr || Pack("zen").IsBought);
+    }
+
+    [Fact]
     public void RefusedPurchaseShowsTheReasonClearsTheOverlayAndCanBeRetried()
     {
         Launch();
