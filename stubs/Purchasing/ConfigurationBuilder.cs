@@ -6,13 +6,13 @@ namespace UnityEngine.Purchasing
 {
     public class ConfigurationBuilder
     {
-        internal readonly List<(string id, ProductType type, IDs storeIDs)> products = new List<(string, ProductType, IDs)>();
+        internal readonly List<(string id, IDs storeIDs)> products = new List<(string, IDs)>();
 
         public static ConfigurationBuilder Instance(IPurchasingModule module) { return new ConfigurationBuilder(); }
 
         public ConfigurationBuilder AddProduct(string id, ProductType type, IDs storeIDs)
         {
-            products.Add((id, type, storeIDs));
+            products.Add((id, storeIDs));
             return this;
         }
     }

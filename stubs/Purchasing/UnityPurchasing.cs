@@ -7,7 +7,7 @@ namespace UnityEngine.Purchasing
     {
         public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
         {
-            var products = builder.products.Select(p => new Product(new ProductDefinition(p.id, p.storeIDs.For(StoreStandIn.StoreName, p.id), p.type))).ToArray();
+            var products = builder.products.Select(p => new Product(new ProductDefinition(p.id, p.storeIDs.For(StoreStandIn.StoreName, p.id)))).ToArray();
             Debug.Log("Store: initialized on " + StoreStandIn.StoreName + " with " + products.Length + " products");
             var store = new StoreStandInController(listener, new ProductCollection(products));
             listener.OnInitialized(store, store);

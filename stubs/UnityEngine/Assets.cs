@@ -131,9 +131,6 @@ namespace UnityEngine
         public AudioClip clip;
         public bool loop, playOnAwake = true, isPlaying;
         public float volume = 1f, spatialBlend;
-        /// <summary>What PlayOneShot last played, and at which volume scale.</summary>
-        public AudioClip lastOneShot;
-        public float lastOneShotVolume;
 
         public void Play()
         {
@@ -145,8 +142,6 @@ namespace UnityEngine
 
         public void PlayOneShot(AudioClip oneShot, float volumeScale = 1f)
         {
-            lastOneShot = oneShot;
-            lastOneShotVolume = volumeScale;
             Debug.Log("Sound: " + (oneShot != null ? oneShot.name : "none") + " once at " + volumeScale);
         }
     }
@@ -158,14 +153,14 @@ namespace UnityEngine
 
     public class Camera : Behaviour
     {
-        public int pixelHeight = 768, pixelWidth = 1024;
+        public int pixelHeight = 768;
     }
 
     public class Collider : Component { }
 
     public class BoxCollider : Collider
     {
-        public Vector3 size = Vector3.one, center;
+        public Vector3 size = Vector3.one;
     }
 
     public class Material : Object

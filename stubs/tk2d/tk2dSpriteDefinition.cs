@@ -6,5 +6,5 @@ public class tk2dSpriteDefinition
     public string name = string.Empty;
     public Vector3 boundsSize;
 
-    public Bounds GetBounds() { return new Bounds(Vector3.zero, boundsSize); }
+    public Bounds GetBounds() { return new Bounds { size = boundsSize }; }
 }

@@ -5,7 +5,6 @@ public class tk2dTextMesh : MonoBehaviour
 {
     public string text = string.Empty;
     public int maxChars = 16;
-    public Color color = Color.white;
 
     // The real one rebuilds its mesh here; there is no mesh to build.
     public void Commit() { }
