@@ -87,6 +87,15 @@ public class GameMenuBehaviour : NorvitiaPanel
 		UpdateButtons();
 	}
 
+	/// <summary>
+	/// The packs panel went back to its top list or opened from elsewhere: it no longer shows the shop.
+	/// </summary>
+	public void ClearShowingShop()
+	{
+		showingShop = false;
+		UpdateButtons();
+	}
+
 	public void CheckActiveButton(tk2dBaseSprite sprite, NorvitiaPanel panel)
 	{
 		if (sprite != null)

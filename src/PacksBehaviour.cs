@@ -70,6 +70,9 @@ public class PacksBehaviour : NorvitiaPanel
 	public override Transform GetPanelTransform()		{ return SceneMain.Instance.TransformPanelMainPacks; }
 	public override PANEL_TYPE GetPanelType()			{ return PANEL_TYPE.MAIN; }
 
+	// GameMenuBehaviour.ButtonShop marks the shop again once it has opened the panel.
+	public override void OnShow()						{ SceneMain.Instance.TheGameMenuBehaviour.ClearShowingShop(); }
+
 	public void CreatePacks()
 	{
 		CODE_IDS = string.Empty;
@@ -526,6 +529,7 @@ public class PacksBehaviour : NorvitiaPanel
 		{
 			lastScrollPosition = 0.0f;
 			ShowList(null);
+			SceneMain.Instance.TheGameMenuBehaviour.ClearShowingShop();
 		}
 		else if (PanelState == PANEL_STATE.SHOWING)
 		{
@@ -544,7 +548,8 @@ public class PacksBehaviour : NorvitiaPanel
 	}
 
 	/// <summary>
-	/// Requests a tile's preview (or featured image) once; the tile spins until it arrives.
+	/// Requests a tile's preview (or featured image) once; the tile spins until it arrives. A failed one is asked
+	/// again when the list is shown again.
 	/// </summary>
 	public void LoadTexturePreview(PackDataBase pdb, bool isFeatured, Action onFailed, Action<float> onUpdate)
 	{
@@ -566,7 +571,8 @@ public class PacksBehaviour : NorvitiaPanel
 			tile.StartWaitingForTexture();
 
 		ThePackDownloadManager.DownloadItem(pdb.GetDownloadUrl(true, isFeatured), pdb, !isFeatured, isFeatured, false, false, false,
-			loaded => UnloadTexturePreviewLoad(FindTexturePreviewLoadItem(loaded)), onFailed, onUpdate);
+			loaded => UnloadTexturePreviewLoad(FindTexturePreviewLoadItem(loaded)),
+			() => { UnloadTexturePreviewLoad(FindTexturePreviewLoadItem(pdb)); if (onFailed != null) onFailed(); }, onUpdate);
 	}
 
 	public TexturePreviewLoad FindTexturePreviewLoadItem(PackDataBase pdb)

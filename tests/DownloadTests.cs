@@ -19,6 +19,15 @@ public class DownloadTests : GameTest
         Assert.True(done());
     }
 
+    /// <summary>Nothing asked ScBackground-02 to load: it is not fetched or cached, and the chosen background stays.</summary>
+    void NotLoaded()
+    {
+        Assert.NotSame(Scene.TheOptionsBehaviour.ListBackgroundItems[1], Scene.TheOptionsBehaviour.DownloadingBackgroundItem);
+        Cmd("wait 1");
+        Assert.False(File.Exists(Bin02));
+        Assert.Equal("ScBackground-01", Globals.options.Background);
+    }
+
     /// <summary>A JPEG header of that size: all the engine reads of an image.</summary>
     static byte[] Jpg(int w, int h) { return new byte[] { 0xFF, 0xD8, 0xFF, 0xC0, 0, 11, 8, (byte)(h >> 8), (byte)h, (byte)(w >> 8), (byte)w, 1, 1, 0x11, 0 }; }
 
@@ -83,8 +92,7 @@ public class DownloadTests : GameTest
         Cmd("net ReachableViaCarrierDataNetwork", "tap ScBackground-02");
         Assert.True(Says("background ask download"));
         Box.ButtonCancel();
-        Cmd("wait 4");
-        Assert.False(Says("background downloading"));
+        NotLoaded();
         Cmd("tap ScBackground-02");
         Box.ButtonConfirm();
         Settle(() => Globals.options.Background == "ScBackground-02");
@@ -124,8 +132,8 @@ public class DownloadTests : GameTest
         Assert.False(locked(2));
 
         Scene.CameraGame.pixelHeight = 1536;
-        Cmd("drag ScBackground-02 0 20", "wait 4");
-        Assert.False(Says("background downloading"));
+        Cmd("drag ScBackground-02 0 20");
+        NotLoaded();
         Cmd("drag ScBackground-02 19 0");
         Assert.True(Says("background downloading"));
     }

@@ -96,6 +96,7 @@ public class OptionsTests : GameTest
     {
         Open();
         int pending = EtceteraAndroid.PendingNotifications.Count;
+        Assert.NotEqual(0, pending);
         Close();
         Assert.Equal(pending, EtceteraAndroid.PendingNotifications.Count);
         Assert.True(Scene.TextTime.gameObject.activeSelf);
@@ -214,19 +215,6 @@ public class OptionsTests : GameTest
             Assert.Equal(Scene.ThePacksBehaviour.FindItemInAnyPackDataGroupList(pack) is PackDataGroup g ? 2 * g.ListChildren.Count + 1 : 0, files.Length);
         }
         Assert.False(Directory.Exists(Path.Combine(Data, "puzzles", "horizons")));
-    }
-
-    [Fact]
-    public void RestorePurchasesRunsTheAppleRestoreElseFails()
-    {
-        Open(P.AppStore);
-        Cmd("send OptionsBehaviour ButtonRestorePurchases");
-        Assert.Equal(Text("restore none"), Box.LabelMessage.text);
-        Assert.Contains("text LabelMessage: " + Text("PROGRESS RESTORING"), Shown);
-        Open();
-        Cmd("send OptionsBehaviour ButtonRestorePurchases");
-        Assert.StartsWith(Text("restore failed"), Box.LabelMessage.text);
-        Assert.Contains("text LabelMessage: " + Text("PROGRESS RESTORING"), Shown);
     }
 
     [Fact]

@@ -88,6 +88,9 @@ public class PacksTests : GameTest
         Scene.CameraGame.pixelHeight = 1536;
         Cmd("drag featured-wildlife2 0 39");
         Assert.Equal("wildlife2", Packs.CurrentPackDataGroup.ID);
+        // Back from the shop to the top list: Shop shows the shop again.
+        Cmd("send GameMenuBehaviour ButtonShop", "send PacksBehaviour ButtonGoBack", "send GameMenuBehaviour ButtonShop");
+        Assert.Same(Packs.ShopPackDataGroup, Packs.CurrentPackDataGroup);
     }
 
     [Fact]
@@ -116,6 +119,10 @@ public class PacksTests : GameTest
         var tile = Tile<PackBase>("featured-wildlife2");
         Until(() => tile.SpriteFailed.activeSelf);
         Assert.False(tile.TransformWaiting.gameObject.activeSelf || tile.SpritePreview.gameObject.activeSelf);
+        // With the content back, the list shown again asks for the failed preview again.
+        Globals.ContentUrl = SceneBuilder.DefaultContentUrl();
+        Open("send GameMenuBehaviour ButtonPuzzles", "wait 1");
+        Until(() => Tile<PackFeaturedGroup>("featured-wildlife2").SpritePreview.material.mainTexture != null);
 
         Launch();
         Pack("wildlife2").ShowPrice = false;
@@ -167,9 +174,13 @@ public class PacksTests : GameTest
         Box.ButtonCancel();
         Assert.True(File.Exists(photo) && File.Exists(preview));
         Assert.Equal("photo|", Globals.options.InProgress);
+        // The download manager's cached copies of the photo and its preview go with it.
+        Func<int> cached = () => Directory.GetFiles(Data, "photo*.bin", SearchOption.AllDirectories).Length;
+        Until(() => cached() == 2);
         Cmd("send photo ButtonDeletePuzzle");
         Box.ButtonConfirm();
         Assert.False(File.Exists(photo) || File.Exists(preview));
+        Assert.Equal(0, cached());
         Assert.Equal("", Globals.options.InProgress);
     }
 

@@ -148,6 +148,10 @@ public class SceneMainTests : GameTest
         Scene.GoButtonPuzzleMenu.SetActive(true);
         Cmd("key Space");
         Assert.False(Menu.IsActive);
+        // A tap on the screen answers the tutorial's touch message.
+        Cmd("send SceneMain OnTap t", "key Space");
+        Assert.True(Menu.IsActive);
+        Assert.DoesNotContain("LabelTutorial", Shown);
         Relaunch();
         Cmd("key Space");
         Assert.False(Menu.IsActive);

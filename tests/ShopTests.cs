@@ -176,6 +176,7 @@ public class ShopTests : GameTest
         Launch(P.AppStore);
         Cmd("send OptionsBehaviour ButtonRestorePurchases");
         Assert.Contains(Text("restore none"), Shown);
+        Assert.Contains("text LabelMessage: " + Text("PROGRESS RESTORING"), Shown);
         Box.ButtonConfirm();
         StoreStandIn.SetReceipt("zen", "receipt");
         Cmd("send OptionsBehaviour ButtonRestorePurchases");

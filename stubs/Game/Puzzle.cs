@@ -4,7 +4,7 @@ using UnityEngine;
 
 public class Puzzle : MonoBehaviour
 {
-    public enum PUZZLE_STATE { NONE, LOADING, PLAYING, FINISHED }
+    public enum PUZZLE_STATE { NONE, PLAYING }
 
     public PUZZLE_STATE PuzzleState = PUZZLE_STATE.NONE;
     public bool createdShadow;
@@ -21,7 +21,19 @@ public class Puzzle : MonoBehaviour
         Debug.Log("Puzzle: " + (resume ? "resume " : "start ") + item.ID);
     }
 
-    public void OnTap(TapGesture gesture) { LastGesture = gesture; Debug.Log("Puzzle: tap"); }
+    // A tap answers the tutorial's touch message: the message hides and the keys open the puzzle menu again.
+    public void OnTap(TapGesture gesture)
+    {
+        LastGesture = gesture;
+        Debug.Log("Puzzle: tap");
+        Tutorial tutorial = SceneMain.Instance.TheTutorial;
+        if (tutorial.TutorialTouchMessage)
+        {
+            tutorial.TutorialTouchMessage = false;
+            SceneMain.Instance.TheStartupBehaviour.LabelTutorial.gameObject.SetActive(false);
+        }
+    }
+
     public void OnPinch(PinchGesture gesture) { LastGesture = gesture; Debug.Log("Puzzle: pinch"); }
     public void OnDrag(DragGesture gesture) { LastGesture = gesture; Debug.Log("Puzzle: drag"); }
 
