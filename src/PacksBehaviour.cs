@@ -70,7 +70,7 @@ public class PacksBehaviour : NorvitiaPanel
 	public override Transform GetPanelTransform()		{ return SceneMain.Instance.TransformPanelMainPacks; }
 	public override PANEL_TYPE GetPanelType()			{ return PANEL_TYPE.MAIN; }
 
-	// GameMenuBehaviour.ButtonShop marks the shop again once it has opened the panel.
+	// However the panel opens, it shows no shop mark until GameMenuBehaviour.ButtonShop sets one.
 	public override void OnShow()						{ SceneMain.Instance.TheGameMenuBehaviour.ClearShowingShop(); }
 
 	public void CreatePacks()
