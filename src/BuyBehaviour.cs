@@ -37,7 +37,7 @@ public class BuyBehaviour : NorvitiaMonoBehaviour
 		LabelWaiting.maxChars = LabelWaiting.text.Length;
 		LabelWaiting.Commit();
 		
-		TransformSpriteWaiting.localRotation = new Quaternion(0,0,0,0);
+		TransformSpriteWaiting.localRotation = Quaternion.identity;
 		RotatingWaiting = true;
 		
 		PanelWaiting.SetActive(true);

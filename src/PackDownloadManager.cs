@@ -58,7 +58,7 @@ public class PackDownloadManager : MonoBehaviour
 
   /// <summary>
   /// Takes a slot by ref so it can be filled, advanced or cleared in place. Any exception empties
-  /// the slot and loses that item without calling onFailed.
+  /// the slot and calls that item's onFailed.
   /// </summary>
   void UpdateItem(ref PackDownloadManagerItem currentItem)
   {
@@ -237,8 +237,11 @@ public class PackDownloadManager : MonoBehaviour
     {
       if(currentItem != null)
       {
+        PackDownloadManagerItem failedItem = currentItem;
         currentItem.wwwDownload = null;
         currentItem = null;
+        if (failedItem.onFailed != null)
+          failedItem.onFailed();
       }
     }
   }

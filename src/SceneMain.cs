@@ -194,10 +194,10 @@ public class SceneMain : MonoBehaviour
         if (tk2dCameraGame.resolutionOverride[0].autoScaleMode == tk2dCameraResolutionOverride.AutoScaleMode.FitHeight ||
             tk2dCameraGame.resolutionOverride[0].autoScaleMode == tk2dCameraResolutionOverride.AutoScaleMode.FitWidth)
         {
-            // FitWidth measures the screen height and FitHeight the screen width against the
-            // sprite width. The scale is clamped to at least 1: 640 over 1024 gives 0.625, which
-            // is raised to 1.
-            float howWide = tk2dCameraGame.resolutionOverride[0].autoScaleMode == tk2dCameraResolutionOverride.AutoScaleMode.FitWidth ? tk2dCameraGame.ScreenExtents.height : tk2dCameraGame.ScreenExtents.width;
+            // Both modes measure the screen width against the sprite width, so the background
+            // spans the screen. The scale is clamped to at least 1: 640 over 1024 gives 0.625,
+            // which is raised to 1.
+            float howWide = tk2dCameraGame.ScreenExtents.width;
             float percScale = howWide / SpriteBackground.CurrentSprite.GetBounds().size.x;
             if (percScale < 1)
             {

@@ -216,7 +216,7 @@ public class SceneMainTests : GameTest
         Assert.Equal(2f, Scale());
         mode.autoScaleMode = tk2dCameraResolutionOverride.AutoScaleMode.FitWidth;
         Cmd("send SceneMain SetBackgroundScale");
-        Assert.Equal(1.5f, Scale());
+        Assert.Equal(2f, Scale());
         mode.autoScaleMode = tk2dCameraResolutionOverride.AutoScaleMode.FitHeight;
         Cmd("send SceneMain SetBackgroundScale");
         Assert.Equal(2f, Scale());
