@@ -1,12 +1,7 @@
-using System;
 using UnityEngine;
 
 public class BackgroundDownloadManager : PackDownloadManager
 {
-	public BackgroundDownloadManager()
-	{
-	}
-
 	public void DownloadBackground(BackgroundItem background)
 	{
 		if (background == null)
@@ -15,7 +10,7 @@ public class BackgroundDownloadManager : PackDownloadManager
 		}
 		// Fetches the file at the asset bundle base URL plus the item's relative path; failure
 		// shows a popup, and a loaded texture is handed to the options screen.
-		base.DownloadItem(Globals.GetAssetBundleUrlConst() + background.GetFilePath(), null, false, false, false, false, true, null, new Action(this.OnFailed), null, new Action<Texture2D>(this.OnGetTexture), false);
+		DownloadItem(Globals.GetAssetBundleUrlConst() + background.GetFilePath(), null, false, false, false, false, true, null, OnFailed, null, OnGetTexture, false);
 	}
 
 	public void OnFailed()

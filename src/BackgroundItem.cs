@@ -1,4 +1,3 @@
-using System;
 using System.IO;
 using UnityEngine;
 
@@ -26,10 +25,6 @@ public class BackgroundItem : MonoBehaviour
 
 	private bool hasRunInit;
 
-	public BackgroundItem()
-	{
-	}
-
 	public void Init()
 	{
 		this.hasRunInit = true;
@@ -48,12 +43,12 @@ public class BackgroundItem : MonoBehaviour
 		{
 			this.Init();
 		}
-		bool flag = Globals.options.Background == this.Background;
-		if (flag)
+		bool isSelected = Globals.options.Background == this.Background;
+		if (isSelected)
 		{
 			SceneMain.Instance.TheOptionsBehaviour.CurrentBackgroundItem = this;
 		}
-		this.SpriteSelected.gameObject.SetActive(flag);
+		this.SpriteSelected.gameObject.SetActive(isSelected);
 		this.CheckIsPremium();
 	}
 
@@ -75,23 +70,23 @@ public class BackgroundItem : MonoBehaviour
 
 	private void OnEnable()
 	{
-		this.uiItem.OnDownUIItem += new Action<tk2dUIItem>(this.OnDown);
-		this.uiItem.OnReleaseUIItem += new Action<tk2dUIItem>(this.OnRelease);
-		this.uiItem.OnClickUIItem += new Action<tk2dUIItem>(this.OnClick);
+		this.uiItem.OnDownUIItem += this.OnDown;
+		this.uiItem.OnReleaseUIItem += this.OnRelease;
+		this.uiItem.OnClickUIItem += this.OnClick;
 		this.CheckIsPremium();
 	}
 
 	private void OnDisable()
 	{
-		this.uiItem.OnDownUIItem -= new Action<tk2dUIItem>(this.OnDown);
-		this.uiItem.OnReleaseUIItem -= new Action<tk2dUIItem>(this.OnRelease);
-		this.uiItem.OnClickUIItem -= new Action<tk2dUIItem>(this.OnClick);
+		this.uiItem.OnDownUIItem -= this.OnDown;
+		this.uiItem.OnReleaseUIItem -= this.OnRelease;
+		this.uiItem.OnClickUIItem -= this.OnClick;
 	}
 
 	private void OnDown(tk2dUIItem theUIItem)
 	{
 		this.didClickThisFrame = false;
-		this.downPosition = Globals.GetMousePosition(0f);
+		this.downPosition = Globals.GetMousePosition();
 		this.downTime = Time.time;
 	}
 
@@ -107,11 +102,11 @@ public class BackgroundItem : MonoBehaviour
 
 	private void OnClick(tk2dUIItem theUIItem)
 	{
-		Vector3 vector = Globals.GetMousePosition(0f) - this.downPosition;
-		float num = (float)SceneMain.Instance.CameraGame.pixelHeight / SceneMain.Instance.tk2dCameraGame.ScreenExtents.height;
+		Vector3 moved = Globals.GetMousePosition() - this.downPosition;
+		float pixelsPerUnit = SceneMain.Instance.CameraGame.pixelHeight / SceneMain.Instance.tk2dCameraGame.ScreenExtents.height;
 		// Counts as a tap only if the finger moved under 10 units each way, scaled from camera
 		// units to pixels, and no other list is being swiped.
-		if (Mathf.Abs(vector.x) < 10f * num && Mathf.Abs(vector.y) < 10f * num && (tk2dUIScrollableArea.ActiveSwipeList == null || tk2dUIScrollableArea.ActiveSwipeList == SceneMain.Instance.TheOptionsBehaviour.ScrollableAreaBackground))
+		if (Mathf.Abs(moved.x) < MOVE_LENGTH * pixelsPerUnit && Mathf.Abs(moved.y) < MOVE_LENGTH * pixelsPerUnit && (tk2dUIScrollableArea.ActiveSwipeList == null || tk2dUIScrollableArea.ActiveSwipeList == SceneMain.Instance.TheOptionsBehaviour.ScrollableAreaBackground))
 		{
 			SceneMain.Instance.TheOptionsBehaviour.SelectedBackground(this);
 		}
@@ -124,7 +119,7 @@ public class BackgroundItem : MonoBehaviour
 	{
 		// For Background "ScBackground-02" on a 2x screen this gives
 		// "backgrounds/scbackground-02-2x.jpg".
-		return "backgrounds/" + this.Background.ToLower() + ((!Globals.Is2x) ? string.Empty : "-2x") + ".jpg";
+		return "backgrounds/" + this.Background.ToLower() + (Globals.Is2x ? "-2x" : string.Empty) + ".jpg";
 	}
 
 	public bool IsFileCached()
