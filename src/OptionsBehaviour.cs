@@ -182,18 +182,18 @@ public class OptionsBehaviour : NorvitiaPanel
 		{
 			Transform transform = list[i];
 			// Inactive rows are skipped, so they take no vertical space.
-			if ((bool)transform && transform.gameObject.activeSelf)
+			if (transform != null && transform.gameObject.activeSelf)
 			{
 				transform.localPosition = new Vector3(0f, offsetY, 0f);
-				// The step of 76 matches ITEM_HEIGHT. Rows stack downward from y = 0.
-				offsetY -= 76f;
+				// Rows stack downward from y = 0, one ITEM_HEIGHT apart.
+				offsetY -= ITEM_HEIGHT;
 				itemCount++;
 			}
 		}
 		// Content length is one row per visible child plus 96 units of margin. For example, 10
 		// visible rows give 76 * 10 + 96 = 856.
-		ScrollableArea.ContentLength = 76f * (float)itemCount + 96f;
-		ScrollableArea.VisibleAreaLength = SceneMain.Instance.tk2dCameraGame.ScreenExtents.height - 6f;
+		ScrollableArea.ContentLength = ITEM_HEIGHT * itemCount + 96f;
+		ScrollableArea.VisibleAreaLength = SceneMain.Instance.tk2dCameraGame.ScreenExtents.height - LIST_OFFSET;
 		// The wheel moves a fixed 35 units per notch, as a fraction of the content. With 856 units
 		// of content, one notch is about 0.041 of the range.
 		Scrollbar.WITHOUT_SCROLLBAR_FIXED_SCROLL_WHEEL_PERCENT = 35f / ScrollableArea.ContentLength;
@@ -297,13 +297,13 @@ public class OptionsBehaviour : NorvitiaPanel
 	{
 		// Values below 0.05 are saved as exactly 0, so the bottom of the bar means silence. The
 		// music player reads the saved option, so it gets the snapped value.
-		Globals.options.MusicVolume = ((!(scrollbar.Value >= 0.05f)) ? 0f : scrollbar.Value);
+		Globals.options.MusicVolume = scrollbar.Value < 0.05f ? 0f : scrollbar.Value;
 		SceneMain.Instance.TheMusicPlayer.UpdateVolume();
 	}
 
 	private void SoundOnScroll(tk2dUIScrollbar scrollbar)
 	{
-		Globals.options.SoundVolume = ((!(scrollbar.Value >= 0.05f)) ? 0f : scrollbar.Value);
+		Globals.options.SoundVolume = scrollbar.Value < 0.05f ? 0f : scrollbar.Value;
 		// The UI audio source takes the saved value, so the bottom of the bar is silent here too.
 		tk2dUIAudioManager.Instance.audioSrc.volume = Globals.options.SoundVolume;
 	}
@@ -594,7 +594,7 @@ public class OptionsBehaviour : NorvitiaPanel
 	{
 		// Choosing the piece set that is already selected does nothing. Otherwise only one
 		// selection marker is shown at a time.
-		if (!(CurrentPieceSetItem == pieceSet))
+		if (CurrentPieceSetItem != pieceSet)
 		{
 			if (CurrentPieceSetItem != null)
 			{
