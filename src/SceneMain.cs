@@ -223,7 +223,7 @@ public class SceneMain : MonoBehaviour
             // The base time is the real now between 10:00 and 22:59, otherwise 11:00 today; the 7,
             // 10 and 14 day offsets are measured from the real now. At 23:30 the first reminder is
             // due in 6 days 11.5 hours, landing at 11:00; at 08:00 it is due in 7 days 3 hours.
-            TimeSpan next6 = now.AddDays(7).Subtract(DateTime.Now);
+            TimeSpan next7 = now.AddDays(7).Subtract(DateTime.Now);
             TimeSpan next10 = now.AddDays(10).Subtract(DateTime.Now);
             TimeSpan next14 = now.AddDays(14).Subtract(DateTime.Now);
 
@@ -251,7 +251,7 @@ public class SceneMain : MonoBehaviour
                 string mtext = Globals.textManager.GetText("notification weekly", string.Empty).Replace("#", Globals.GAMENAME);
 
                 AndroidNotificationConfiguration mconfig = new AndroidNotificationConfiguration(
-                    (long)next6.TotalSeconds,
+                    (long)next7.TotalSeconds,
                     Globals.GAMENAME,
                     mtext,
                     mtext
@@ -265,7 +265,7 @@ public class SceneMain : MonoBehaviour
 
                 // One configuration is reused for all three reminders, and only the delay changes,
                 // so title, text and icons are identical.
-                mconfig.secondsFromNow = (long)next6.TotalSeconds;
+                mconfig.secondsFromNow = (long)next7.TotalSeconds;
                 mconfig.requestCode = -1;
                 Globals.options.AndroidWeeklyNotificationId = EtceteraAndroid.scheduleNotification(mconfig);
 
@@ -425,12 +425,12 @@ public class SceneMain : MonoBehaviour
         // or failing anchor is skipped without stopping the rest.
         for (int i = 0; i < Globals.ListGuiAnchor.Count; i++)
         {
-            GuiAnchor currAchor = Globals.ListGuiAnchor[i];
-            if (currAchor != null)
+            GuiAnchor currAnchor = Globals.ListGuiAnchor[i];
+            if (currAnchor != null)
             {
                 try
                 {
-                    currAchor.Setup();
+                    currAnchor.Setup();
                 }
                 catch
                 {
@@ -465,8 +465,7 @@ public class SceneMain : MonoBehaviour
                         Globals.options.PreviousProgress
                     );
 
-                    PackDataItem item = tempPackDataBase == null ? null : tempPackDataBase as PackDataItem;
-                    ThePacksBehaviour.CurrentPackDataItem = item;
+                    ThePacksBehaviour.CurrentPackDataItem = tempPackDataBase as PackDataItem;
                 }
 
                 if (ThePacksBehaviour.CurrentPackDataGroup != null && ThePacksBehaviour.CurrentPackDataItem != null)
