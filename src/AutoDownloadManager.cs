@@ -70,8 +70,7 @@ public class AutoDownloadManager : PackDownloadManager
 
     onComplete = theOnComplete;
 
-    // For a one-dimensional array this equals urls.Length.
-    numItems = urls.GetUpperBound(0) + 1;
+    numItems = urls.Length;
 
     for(int i = 0; i < numItems; i++)
     {
@@ -124,12 +123,12 @@ public class AutoDownloadManager : PackDownloadManager
     // Counts items taken off the list, not finished ones, so the bar can reach 100 while up to
     // three downloads are still running. Example: 10 queued, 4 left gives 60. Failed items
     // re-added for retry push the bar back down.
-    int progress = (int) (((float) (numItems - listDownloads.Count) / (float) numItems) * 100f);
+    int progress = (int) ((float) (numItems - listDownloads.Count) / numItems * 100f);
 
     if(previousProgress != progress)
     {
       previousProgress = progress;
-      Scrollbar.Value = (float) previousProgress / 100f;
+      Scrollbar.Value = previousProgress / 100f;
     }
 
     // Runs once per bulk request: isRunning is cleared before the callback, so later frames return

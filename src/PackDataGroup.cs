@@ -116,11 +116,11 @@ public class PackDataGroup : PackDataBase {
 	}
 	
 	public override string GetDownloadUrl(bool isPreview, bool isFeatured) {
-		string string_URL_ADD	= isFeatured ? "featured" : "preview";
+		string imageName	= isFeatured ? "featured" : "preview";
 		if (GroupType == GROUP_TYPE.DAILY) {
 			return Globals.GetAssetBundleUrlConst() + "puzzles/daily/" + SceneMain.Instance.ThePacksBehaviour.DailyPackDataItem.ID + (Globals.Is2x ? "-2x" : string.Empty) + ".jpg";
 		} else {
-			return Globals.GetAssetBundleUrlConst() + "puzzles/" + ID + "/" + string_URL_ADD + (Globals.Is2x ? "-2x" : string.Empty) + ".jpg";
+			return Globals.GetAssetBundleUrlConst() + "puzzles/" + ID + "/" + imageName + (Globals.Is2x ? "-2x" : string.Empty) + ".jpg";
 		}
 	}
 	
